@@ -40,7 +40,7 @@ namespace TechTalk.SpecRun.Server
                 {
                     Answer(listener.GetContext());
                 }
-                // Close ends the wait for a request with one of these, a client's hang-up its answer.
+                // Close ends the wait for a request with one of these; a client's hang-up ends its answer.
                 catch (Exception e) when (e is HttpListenerException || e is ObjectDisposedException || e is IOException)
                 {
                 }
