@@ -17,7 +17,7 @@ namespace TechTalk.SpecRun.Server.Service
             InitializeComponent();
             CanStop = true;
             // Set after InitializeComponent so it replaces the "Service" name assigned there.
-            ServiceName = LongName;
+            ServiceName = ShortName;
         }
 
         protected override void OnStart(string[] args)
